@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Data;
-using GaltaTix.API;
 using GaltaTix.Entity;
 using MiveNex.Util;
 using Dapper;
@@ -79,7 +78,7 @@ namespace GaltaTix.DBProvider.SQLServer
                  WHERE CATEGORY_ID=@CATEGORY_ID";
 
 			CategoryEntity result=null;
-            this.Run(con=> 
+            this.Q(con=> 
                 result = con.Query<CategoryEntity>(strSql, new { CATEGORY_ID = keyValue.ToInt() }).FirstOrDefault());
 			return result;
         }
@@ -101,7 +100,7 @@ namespace GaltaTix.DBProvider.SQLServer
                  FROM OC_SETUP_CATEGORY
                  WHERE CATEGORY_ID=@CATEGORY_ID";
 
-                this.Run(con =>
+                this.Q(con =>
                     result = con.Query<CategoryEntity>(strSql, new { CATEGORY_ID = categoryId }).FirstOrDefault());
 
                 StringBuilder sbSql = new StringBuilder();

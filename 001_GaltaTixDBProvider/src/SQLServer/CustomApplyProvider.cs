@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using GaltaTix.Entity;
-using UpCore.Util;
+using MiveNex.Util;
 using System.Data;
 using Dapper;
 
@@ -219,7 +219,7 @@ namespace GaltaTix.DBProvider.SQLServer
                  WHERE TASK_ID=@TASK_ID";
 
             CustomApplyEntity result = null;
-            this.WithDB(conn =>
+            this.Q(conn =>
             {
                 return result= conn.Query<CustomApplyEntity>(strSql, new { TASK_ID = keyValue.ToString().ToGuid() }).FirstOrDefault();
             });
@@ -271,7 +271,7 @@ namespace GaltaTix.DBProvider.SQLServer
                       WHERE A.TASK_ID=@TASK_ID";
 
                 CustomApplyEntity result = null;
-                this.WithDB(dbConn =>
+                this.Q(dbConn =>
                 {
                     return result = dbConn.Query<CustomApplyEntity>(strSql, new { TASK_ID = keyValue.ToGuid() }).FirstOrDefault();
                 });
@@ -316,7 +316,7 @@ namespace GaltaTix.DBProvider.SQLServer
                       WHERE TASK_ID=@TASK_ID ";
 
                 CustomApplyEntity result = null;
-                this.WithDB(dbConn =>
+                this.Q(dbConn =>
                 {
                     return result = dbConn.Query<CustomApplyEntity>(strSql, new { TASK_ID = keyValue.ToGuid() }).FirstOrDefault();
                 });

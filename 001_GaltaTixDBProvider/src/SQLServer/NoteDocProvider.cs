@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using Dapper;
 using GaltaTix.Entity;
-using UpCore.Util;
+using MiveNex.Util;
 using GaltaTix.DBProvider;
 
 namespace GaltaTix.DBProvider.SQLServer
@@ -55,7 +55,7 @@ namespace GaltaTix.DBProvider.SQLServer
                  FROM OC_SETUP_NOTE_DOC
                  WHERE NOTE_DOC_ID=@NOTE_DOC_ID";
             NoteDocEntity result = null;
-            ExecSQL(con => result = con.Query<NoteDocEntity>(strSql, new { NOTE_DOC_ID = keyValue.ToInt() }).FirstOrDefault());
+            Q(con => result = con.Query<NoteDocEntity>(strSql, new { NOTE_DOC_ID = keyValue.ToInt() }).FirstOrDefault());
             return result;
         }
 

@@ -108,7 +108,7 @@ namespace GaltaTix.DBProvider.SQLServer
         /// <summary> 
         /// 返回实体集合   
         /// </summary> 
-        protected virtual IEnumerable<T> FindList<T>(string strSql, object param) where T : class, new()
+        protected virtual IEnumerable<T> FindList<T>(string strSql, object param = null) where T : class, new()
         {
             using (IDbConnection conn = Connection)
             {
@@ -158,7 +158,7 @@ namespace GaltaTix.DBProvider.SQLServer
         /// 返回分页查询结果
         /// </summary>
         /// <returns></returns>
-        protected IEnumerable<T> GetPagedList<T>(out int count, int index, int size, string sql, string sort, object param) where T : class, new()
+        protected IEnumerable<T> GetPagedList<T>(out int count, int index, int size, string sql, string sort, object param = null) where T : class, new()
         {
             using (IDbConnection conn = Connection)
             {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using Dapper;
 using GaltaTix.Entity;
-using UpCore.Util;
+using MiveNex.Util;
 using GaltaTix.DBProvider;
 
 namespace GaltaTix.DBProvider.SQLServer

@@ -6,7 +6,7 @@ using Dapper;
 using GaltaTix.Entity;
 using System.Data;
 using GaltaTix.DBProvider;
-using UpCore.Util;
+using MiveNex.Util;
 
 namespace GaltaTix.DBProvider.SQLServer
 {

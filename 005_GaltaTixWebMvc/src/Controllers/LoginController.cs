@@ -1,12 +1,12 @@
 using System;
 using System.Web;
 using System.Web.Mvc;
-using UpCore.Util;
-using UpCore.Util.WebControl;
-using UpCore.Util.Offices;
+using MiveNex.Util;
+using MiveNex.Util.WebControl;
+using MiveNex.Util.Offices;
 using GaltaTix.IService;
 using GaltaTix.WebCode;
-using UpCore.Util.Log;
+using MiveNex.Util.Log;
 using GaltaTix.WebMvc.Controllers;
 
 namespace GaltaTix.WebMvc.Controllers

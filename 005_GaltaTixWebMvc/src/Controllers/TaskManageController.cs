@@ -4,10 +4,10 @@ using System.Data;
 using System.Web;
 using System.Web.Mvc;
 using GaltaTix.Entity;
-using UpCore.Util;
+using MiveNex.Util;
 using GaltaTix.WebCode;
-using UpCore.Util.WebControl;
-using UpCore.Util.Offices;
+using MiveNex.Util.WebControl;
+using MiveNex.Util.Offices;
 using GaltaTix.Util;
 namespace GaltaTix.WebMvc.Controllers
 {
@@ -281,7 +281,7 @@ namespace GaltaTix.WebMvc.Controllers
                 string data = "data=" + Extensions.ToJson(ca);
                 string res = OAuthProvider.Instance.Post(url, data);
 
-                UpCore.Util.WebControl.AjaxResult resM = res.ToObject<AjaxResult>();
+                MiveNex.Util.WebControl.AjaxResult resM = res.ToObject<AjaxResult>();
                 if (resM.type != ResultType.success)
                 {
                     return Error("提交API接口失败");
@@ -316,7 +316,7 @@ namespace GaltaTix.WebMvc.Controllers
             excelconfig.FileName = excelName + ".xls";
             excelconfig.HeadPoint = 14;
             excelconfig.IsAllSizeColumn = true;
-            excelconfig.ColumnEntity = new List<UpCore.Util.Offices.ColumnEntity>();
+            excelconfig.ColumnEntity = new List<MiveNex.Util.Offices.ColumnEntity>();
             excelconfig.ColumnEntity.Add(new ColumnEntity() { Column = "ROW_NUM", ExcelColumn = "序号" });
             excelconfig.ColumnEntity.Add(new ColumnEntity() { Column = "CATEGORY_NAME", ExcelColumn = "当前栏目" });
             excelconfig.ColumnEntity.Add(new ColumnEntity() { Column = "SUM_NUM", ExcelColumn = "总数" });
