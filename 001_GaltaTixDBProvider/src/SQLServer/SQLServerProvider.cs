@@ -127,9 +127,9 @@ namespace GaltaTix.DBProvider.SQLServer
 
             if (sql.StartsWith("SELECT", StringComparison.CurrentCultureIgnoreCase))
             {
-                // The leading SELECT is stripped because the template supplies its own SELECT
-                // before ROW_INDEX and the remaining column list.
-                sql = sql.Replace("SELECT", string.Empty);
+                // Only the leading SELECT is stripped, because the template supplies its own SELECT
+                // before ROW_INDEX and the remaining column list; a SELECT further in stays.
+                sql = sql.Substring("SELECT".Length);
             }
             // Index values below 1 are treated as page 1.
             if (index < 1)
