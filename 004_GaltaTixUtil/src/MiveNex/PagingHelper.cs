@@ -1,3 +1,4 @@
+using System.Net;
 using System.Text;
 using System.Web;
 
@@ -54,7 +55,7 @@ namespace MiveNex.Util
 
         private static void AppendLink(StringBuilder sb, int page, int size, string query, string text)
         {
-            sb.AppendFormat(" <a href=\"?page={0}&amp;pageSize={1}{2}\">{3}</a>", page, size, HttpUtility.HtmlAttributeEncode(query), text);
+            sb.AppendFormat(" <a href=\"?page={0}&amp;pageSize={1}{2}\">{3}</a>", page, size, WebUtility.HtmlEncode(query), text);
         }
     }
 }
