@@ -12,8 +12,11 @@ namespace SqlServerStandIn
         static readonly Regex TokenRx = new Regex(@"N?'(?:[^']|'')*'|\[[^\]]*\]|[A-Za-z_@#][\w@#$]*|\d+(?:\.\d+)?|\s+|--[^\n]*|.", RegexOptions.Singleline);
         static readonly Regex StuffXmlRx = new Regex(@"^\s*\(\s*select\s+('(?:[^']|'')*')\s*\+\s*(.+?)\s+(from\s.*)\s+for\s+xml\s+path\s*\(\s*''\s*\)\s*\)\s*$", RegexOptions.Singleline | RegexOptions.IgnoreCase);
 
+        const string Columns = "(SELECT m.name AS TABLE_NAME,p.name AS COLUMN_NAME,p.cid+1 AS ORDINAL_POSITION FROM sqlite_master m,pragma_table_info(m.name) p WHERE m.type='table')";
+
         public static string Translate(string sql)
         {
+            sql = Regex.Replace(sql, @"\bINFORMATION_SCHEMA\.COLUMNS\b", Columns, RegexOptions.IgnoreCase);
             var tokens = TokenRx.Matches(sql).Select(m => m.Value).ToList();
             var sb = new StringBuilder();
             bool lastWasLiteral = false;
@@ -70,6 +73,7 @@ namespace SqlServerStandIn
             {
                 case "GETDATE": return Now;
                 case "NEWID": return NewId;
+                case "SCOPE_IDENTITY": return "last_insert_rowid()";
                 case "ISNULL": return "IFNULL(" + Join(args) + ")";
                 case "CHARINDEX": return "INSTR(" + Translate(args[1]) + "," + Translate(args[0]) + ")";
                 case "RIGHT": return "SUBSTR(" + Translate(args[0]) + ",-(" + Translate(args[1]) + "))";

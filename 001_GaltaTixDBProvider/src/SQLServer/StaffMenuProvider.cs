@@ -129,7 +129,7 @@ namespace GaltaTix.DBProvider.SQLServer
         /// <param name="newData">子菜单datatable</param>
         /// <param name="parentID">父ID</param>
         /// <param name="classLayer">层次</param>
-        private void GetChilds(System.Collections.Generic.List<MenuEntity> oldData, DataTable newData, int parentID, int classLayer)
+        internal static void GetChilds(System.Collections.Generic.List<MenuEntity> oldData, DataTable newData, int parentID, int classLayer)
         {
             classLayer = classLayer + 1;//递归一次就+1。
             // Children are matched by PMENU_ID only. A menu whose parent was filtered out of
