@@ -1,6 +1,8 @@
 #!/usr/bin/env bash
 # One entry point for this machine: installs what it lacks, builds, and tests.
-#   bash run.sh test   install, build everything, start the stand-in SQL Server on a new database, run the tests
+#   bash run.sh test   install, build everything, start the stand-ins and MariaDB on new databases, run the tests
+#   bash run.sh example openId categoryId clientName uploadFile
+#                      run the library example (examples/ApplyExample) on the stand-in SQL Server (.data/galtatix.db)
 set -euo pipefail
 cd "$(dirname "$0")"
 export DEBIAN_FRONTEND=noninteractive
@@ -8,6 +10,8 @@ export DEBIAN_FRONTEND=noninteractive
 install() {
     local missing=()
     command -v mono >/dev/null || missing+=(mono-devel)
+    command -v mariadbd >/dev/null || missing+=(mariadb-server)
+    [ -e /usr/lib/libgdiplus.so ] || [ -e /usr/lib/x86_64-linux-gnu/libgdiplus.so.0 ] || missing+=(libgdiplus)
     if [ ${#missing[@]} -gt 0 ]; then
         apt-get update -qq
         apt-get install -y -qq "${missing[@]}" >/dev/null
@@ -29,6 +33,24 @@ start_sqlserver() {
     wait_port 14330
 }
 
+# MariaDB (Debian's) on 127.0.0.1:3307 with its own data folder; the database wechat holds the tables of
+# 001_GaltaTixDBProvider/sql/wechat.sql and the user galtatix.
+start_mariadb() {
+    local dir="$PWD/.data/mariadb"
+    if [ ! -d "$dir/mysql" ]; then
+        mkdir -p "$dir"
+        mariadb-install-db --user=root --datadir="$dir" > .data/mariadb-install.log 2>&1
+    fi
+    mariadbd --user=root --datadir="$dir" --socket="$dir.sock" --port=3307 --bind-address=127.0.0.1 \
+        --pid-file="$dir.pid" > .data/mariadb.log 2>&1 &
+    echo $! > .data/mariadb.pid
+    wait_port 3307
+    mariadb --socket="$dir.sock" -uroot -e "CREATE DATABASE IF NOT EXISTS wechat DEFAULT CHARSET utf8mb4;
+        CREATE USER IF NOT EXISTS 'galtatix'@'127.0.0.1' IDENTIFIED BY 'galtatix';
+        GRANT ALL ON wechat.* TO 'galtatix'@'127.0.0.1';"
+    mariadb --socket="$dir.sock" -uroot wechat < 001_GaltaTixDBProvider/sql/wechat.sql
+}
+
 wait_port() {
     for _ in $(seq 1 60); do
         (echo > "/dev/tcp/127.0.0.1/$1") 2>/dev/null && return 0
@@ -39,7 +61,9 @@ wait_port() {
 }
 
 stop_services() {
-    if [ -f .data/sqlserver.pid ]; then kill "$(cat .data/sqlserver.pid)" 2>/dev/null || true; rm -f .data/sqlserver.pid; fi
+    for service in sqlserver mariadb; do
+        if [ -f ".data/$service.pid" ]; then kill "$(cat ".data/$service.pid")" 2>/dev/null || true; rm -f ".data/$service.pid"; fi
+    done
 }
 
 case "${1:-test}" in
@@ -50,10 +74,20 @@ case "${1:-test}" in
         rm -f .data/test.db*
         trap stop_services EXIT
         start_sqlserver .data/test.db
+        start_mariadb
         dotnet test GaltaTix.slnx --no-build -nologo
         ;;
+    example)
+        install
+        build
+        stop_services
+        trap stop_services EXIT
+        start_sqlserver .data/galtatix.db
+        shift
+        mono examples/ApplyExample/bin/Debug/net48/ApplyExample.exe "$@"
+        ;;
     *)
-        echo "usage: bash run.sh test" >&2
+        echo "usage: bash run.sh test | example openId categoryId clientName uploadFile" >&2
         exit 2
         ;;
 esac
