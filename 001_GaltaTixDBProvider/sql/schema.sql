@@ -278,3 +278,25 @@ BEGIN
     SELECT @NewCode=CODE_PREFIX+'-'+RIGHT('000000'+CAST(CURR_NO AS NVARCHAR(10)),6) FROM S_CODE WHERE CODE_ID=@CodeId AND ORGAN_ID=@OrganId;
 END
 GO
+-- 初始数据:本系统的菜单(SystemId 1,页面的权限即其菜单的PRIV_ID),超级管理员与一个业务员(单点登录的账号 admin、clerk)
+INSERT INTO S_MENU(MENU_ID,PMENU_ID,MENU_NAME,EXEC_URL,SORT,PRIV_ID) VALUES
+    (1,0,'网上营业厅后台','',1,'GALTATIX'),
+    (10,1,'业务栏目','/Category/Index',1,'CATEGORY'),
+    (11,10,'栏目树','/Category/List',1,'CATEGORY'),
+    (12,10,'栏目编辑','/Category/Form',2,'CATEGORY'),
+    (13,10,'选择图标','/Category/SelectIcon',3,'CATEGORY'),
+    (20,1,'栏目人员','/StaffCategory/Index',2,'STAFF_CATEGORY'),
+    (21,20,'人员编辑','/StaffCategory/Form',1,'STAFF_CATEGORY'),
+    (22,20,'选择人员','/StaffCategory/SelectStaff',2,'STAFF_CATEGORY'),
+    (30,1,'申请管理','/TaskManage/Index',3,'TASK'),
+    (31,30,'全部申请','/TaskManage/List',1,'TASK'),
+    (32,30,'待处理','/TaskManage/MyPendingList',2,'TASK'),
+    (33,30,'我处理的','/TaskManage/MyHandleList',3,'TASK'),
+    (34,30,'月报表','/TaskManage/ReportList',4,'REPORT')
+GO
+INSERT INTO S_STAFF(STAFF_NO,STAFF_NAME,IS_SUPER,DEPT_ID) VALUES('admin','系统管理员',1,1),('clerk','业务员',0,1)
+GO
+INSERT INTO S_STAFF_ROLES(STAFF_ID,ROLE_ID) VALUES(2,1)
+GO
+INSERT INTO S_ROLE_PRIVS(ROLE_ID,PRIV_ID) VALUES(1,'STAFF_CATEGORY'),(1,'TASK'),(1,'REPORT')
+GO

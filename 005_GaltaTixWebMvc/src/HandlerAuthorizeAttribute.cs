@@ -13,7 +13,7 @@ namespace GaltaTix.WebMvc
     public class HandlerAuthorizeAttribute : ActionFilterAttribute
     {
         private PermissionMode _customMode;
-        public HandlerAuthorizeAttribute(PermissionMode Mode)
+        public HandlerAuthorizeAttribute(PermissionMode Mode = PermissionMode.Enforce)
         {
             _customMode = Mode;
         }

@@ -6,7 +6,7 @@ namespace MiveNex.Util
     /// <summary>
     /// 常用类型转换扩展方法
     /// </summary>
-    public static class Extensions
+    public static partial class Extensions
     {
         /// <summary>
         /// 转换为整数,无法转换时返回0

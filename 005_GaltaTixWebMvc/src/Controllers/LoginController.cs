@@ -39,14 +39,14 @@ namespace GaltaTix.WebMvc.Controllers
         public ActionResult OutLogin()
         {
             //SSO退出登陆
-            string strTicket = WebHelper.GetCookie("upwis_ticket_key");
+            string strTicket = WebHelper.GetCookie("elrelin_ticket_key");
             // The ticket is read before its cookie is removed below, so the single-sign-on server
             // is told which ticket to drop.
             var sTicketRemoveCookie = BuildSsoUrl.ClearTicketURL(Request.Url.AbsoluteUri, strTicket);
             // The reply is discarded; the cookies, current operator and session are cleared only
             // after this request returns.
             HttpMethods.HttpGet(sTicketRemoveCookie);
-            WebHelper.RemoveCookie("upwis_ticket_key");
+            WebHelper.RemoveCookie("elrelin_ticket_key");
 
             OperatorProvider.Provider.EmptyCurrent();
             WebHelper.RemoveCookie("upwis_autologin");
