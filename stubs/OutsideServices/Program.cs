@@ -2,11 +2,16 @@
 // - /sso: single sign-on. A login page checks an account and password against the users file
 //   (account,password,staff id,name,is super) and sends the browser back to its service with a ticket;
 //   /sso/Ticket/Check answers the AjaxResult JSON with the signed-in operator; /sso/Ticket/Clear forgets a ticket.
-// Arguments: --port N (default 8090), --users FILE (default users.txt).
+// - /wechat: WeChat's official-account API. /cgi-bin/token hands out an access token for the configured app id and
+//   secret; /cgi-bin/message/template/send takes a template message sent with a valid token and keeps it;
+//   /messages?touser=OPENID lists the kept messages.
+// - /api/apply: the business system behind a category's API_URL. It takes the form post data=<application JSON>
+//   and answers the AjaxResult, refusing data that holds no application (no TASK_ID or no TASK_NO).
+// Arguments: --port N (default 8090), --users FILE (default users.txt), --appid ID, --secret SECRET (WeChat app).
 using System.Collections.Concurrent;
 using System.Net;
 
-var settings = new Dictionary<string, string> { ["port"] = "8090", ["users"] = "users.txt" };
+var settings = new Dictionary<string, string> { ["port"] = "8090", ["users"] = "users.txt", ["appid"] = "wx-galtatix", ["secret"] = "galtatix-secret" };
 for (int i = 0; i + 1 < args.Length; i += 2)
     settings[args[i].TrimStart('-')] = args[i + 1];
 
@@ -48,6 +53,42 @@ app.MapGet("/sso/Ticket/Clear", (string ticket) =>
 {
     tickets.TryRemove(ticket ?? "", out _);
     return Results.Json(new { type = 1, message = "已注销" });
+});
+
+var accessTokens = new ConcurrentDictionary<string, bool>();
+var messages = new ConcurrentQueue<System.Text.Json.Nodes.JsonNode>();
+
+app.MapGet("/wechat/cgi-bin/token", (string appid, string secret) =>
+{
+    if (appid != settings["appid"] || secret != settings["secret"])
+        return Results.Json(new { errcode = 40013, errmsg = "invalid appid or secret" });
+    string token = Guid.NewGuid().ToString("N");
+    accessTokens[token] = true;
+    return Results.Json(new { access_token = token, expires_in = 7200 });
+});
+
+app.MapPost("/wechat/cgi-bin/message/template/send", async (HttpRequest request, string access_token) =>
+{
+    if (access_token == null || !accessTokens.ContainsKey(access_token))
+        return Results.Json(new { errcode = 40001, errmsg = "invalid credential" });
+    var message = await System.Text.Json.Nodes.JsonNode.ParseAsync(request.Body);
+    if (string.IsNullOrEmpty((string)message?["touser"]) || string.IsNullOrEmpty((string)message["template_id"]))
+        return Results.Json(new { errcode = 40003, errmsg = "invalid openid or template_id" });
+    messages.Enqueue(message);
+    return Results.Json(new { errcode = 0, errmsg = "ok", msgid = messages.Count });
+});
+
+app.MapGet("/wechat/messages", (string touser) => Results.Json(messages.Where(m => (string)m["touser"] == touser)));
+
+app.MapPost("/api/apply", async (HttpRequest request) =>
+{
+    var form = await request.ReadFormAsync();
+    System.Text.Json.Nodes.JsonNode apply = null;
+    try { apply = System.Text.Json.Nodes.JsonNode.Parse(form["data"].ToString()); } catch (System.Text.Json.JsonException) { }
+    string taskId = (string)apply?["TASK_ID"], taskNo = (string)apply?["TASK_NO"];
+    if (string.IsNullOrEmpty(taskId) || taskId == Guid.Empty.ToString() || string.IsNullOrEmpty(taskNo))
+        return Results.Json(new { type = 3, message = "没有申请数据" });
+    return Results.Json(new { type = 1, message = "已受理:" + taskNo });
 });
 
 app.Run();

@@ -38,6 +38,16 @@ namespace GaltaTix.Tests
             return Send(request);
         }
 
+        /// <summary>A download: its bytes and content type.</summary>
+        public byte[] Download(string url, out string contentType)
+        {
+            using (var response = client.GetAsync(Absolute(url)).Result)
+            {
+                contentType = response.Content.Headers.ContentType?.MediaType;
+                return response.Content.ReadAsByteArrayAsync().Result;
+            }
+        }
+
         /// <summary>The anti-forgery token of a page's form.</summary>
         public string Token(string page)
         {
