@@ -81,14 +81,15 @@ namespace GaltaTix.Tests
             var apply = Apply(category, "详情" + tag, batchId: batch);
             var admin = Browser.SignedIn("admin", "admin123");
 
-            string detail = admin.Get($"/TaskManage/MyPending?taskId={apply.TASK_ID}&categoryId={category}");
+            string detail = admin.Get($"/TaskManage/MyPending?taskId={apply.TASK_ID}&categoryId={category}&taskNo={apply.TASK_NO}");
             Assert.Contains("<h1>详情" + tag + "</h1>", detail);
             Assert.Contains("<tr><th>户名</th><td>赵六</td></tr>", detail);
             Assert.Contains("<tr><th>地址</th><td>南路3号</td></tr>", detail);
             Assert.Contains("身份证" + tag, detail);
             Assert.Contains("/TaskManage/PreviewImg?uploadFile=%2FuploadedFiles%2Ffront.jpg", detail);
             Assert.Contains("/TaskManage/PreviewImg?uploadFile=%2FuploadedFiles%2Fback.jpg", detail);
-            Assert.Contains("/TaskManage/BackTask?taskId=" + apply.TASK_ID, detail);
+            Assert.Contains("<tr><th>申请编号</th><td>" + apply.TASK_NO + "</td></tr>", detail);
+            Assert.Contains($"/TaskManage/BackTask?taskId={apply.TASK_ID}&amp;taskNo={apply.TASK_NO}&amp;sourceId={apply.SOURCE_ID}", detail);
             Assert.DoesNotContain("RevokeTask", admin.Get($"/TaskManage/MyPendingCheck?taskId={apply.TASK_ID}&categoryId={category}&projectName=x&showFlg=1"));
             Assert.Contains("src=\"http://127.0.0.1:8080/uploadedFiles/front.jpg\"", admin.Get("/TaskManage/PreviewImg?uploadFile=/uploadedFiles/front.jpg"));
             Assert.Contains("name=\"SOURCE_ID\" value=\"" + apply.SOURCE_ID + "\"", admin.Get("/TaskManage/CommitTask?taskId=" + apply.TASK_ID + "&sourceId=" + apply.SOURCE_ID));
