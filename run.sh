@@ -38,7 +38,7 @@ start_sqlserver() {
 }
 
 # MariaDB (Debian's) on 127.0.0.1:3307 with its own data folder; the database wechat holds the tables of
-# 001_GaltaTixDBProvider/sql/wechat.sql and the user galtatix.
+# 001_GaltaTixDBProvider/sql/wechat.sql and the user galtatix. With "new", the database is made anew.
 start_mariadb() {
     local dir="$PWD/.data/mariadb"
     if [ ! -d "$dir/mysql" ]; then
@@ -49,13 +49,15 @@ start_mariadb() {
         --pid-file="$dir.pid" > .data/mariadb.log 2>&1 &
     echo $! > .data/mariadb.pid
     wait_port 3307
+    [ "${1:-}" != new ] || mariadb --socket="$dir.sock" -uroot -e "DROP DATABASE IF EXISTS wechat;"
     mariadb --socket="$dir.sock" -uroot -e "CREATE DATABASE IF NOT EXISTS wechat DEFAULT CHARSET utf8mb4;
         CREATE USER IF NOT EXISTS 'galtatix'@'127.0.0.1' IDENTIFIED BY 'galtatix';
         GRANT ALL ON wechat.* TO 'galtatix'@'127.0.0.1';"
     mariadb --socket="$dir.sock" -uroot wechat < 001_GaltaTixDBProvider/sql/wechat.sql
 }
 
-# The outside services' stand-in (stubs/OutsideServices: single sign-on) on 127.0.0.1:8090.
+# The outside services' stand-in (stubs/OutsideServices: single sign-on, WeChat's API, the business system)
+# on 127.0.0.1:8090.
 start_outside() {
     dotnet stubs/OutsideServices/bin/Debug/net10.0/OutsideServices.dll --port 8090 \
         --users stubs/OutsideServices/users.txt > .data/outside.log 2>&1 &
@@ -97,7 +99,7 @@ case "${1:-test}" in
         rm -f .data/test.db*
         trap stop_services EXIT
         start_sqlserver .data/test.db
-        start_mariadb
+        start_mariadb new
         start_outside
         start_site
         dotnet test GaltaTix.slnx --no-build -nologo
