@@ -9,7 +9,7 @@ namespace SqlServerStandIn
     public class Column
     {
         public const byte IntN = 0x26, BitN = 0x68, FloatN = 0x6D, DateTimeN = 0x6F, GuidN = 0x24, DecimalN = 0x6A, NumericN = 0x6C,
-            NVarChar = 0xE7, VarChar = 0xA7, NChar = 0xEF, Char = 0xAF, VarBinary = 0xA5, Binary = 0xAD, MoneyN = 0x6E,
+            NVarChar = 0xE7, VarChar = 0xA7, NChar = 0xEF, Char = 0xAF, VarBinary = 0xA5, Binary = 0xAD,
             Int1 = 0x30, Bit = 0x32, Int2 = 0x34, Int4 = 0x38, Int8 = 0x7F, Float8 = 0x3E, DateTime = 0x3D;
         static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
         static readonly System.DateTime BaseDate = new System.DateTime(1900, 1, 1);
@@ -192,9 +192,6 @@ namespace SqlServerStandIn
                 case DecimalN: case NumericN:
                     var unscaled = new BigInteger(b.Skip(1).Concat(new byte[] { 0 }).ToArray());
                     return (decimal)unscaled / (decimal)Math.Pow(10, Scale) * (b[0] == 1 ? 1 : -1);
-                case MoneyN:
-                    long money = n == 4 ? BitConverter.ToInt32(b) : ((long)BitConverter.ToInt32(b, 0) << 32) | BitConverter.ToUInt32(b, 4);
-                    return money / 10000m;
                 default:
                     throw new NotSupportedException("TDS type 0x" + Type.ToString("X2"));
             }
