@@ -66,11 +66,15 @@ namespace GaltaTix.Tests
 
             submit["keyValue"] = (string)child["id"];
             submit["CATEGORY_NAME"] = "爆管" + tag;
+            submit["TEMPLET_HTML"] = "<p>模板</p>";
             admin.Post("/Category/SubmitForm", submit);
             var saved = JObject.Parse(admin.Get("/Category/GetFormJson?keyValue=" + child["id"], true));
             Assert.Equal("爆管" + tag, (string)saved["CATEGORY_NAME"]);
             Assert.True((bool)saved["IS_APP_SHOW"]);
-            Assert.Contains("<h1>业务栏目</h1>", admin.Post("/Category/Index", new Dictionary<string, string> { { "__RequestVerificationToken", token }, { "keyword", "爆管" } }, false));
+            Assert.Equal("<p>模板</p>", (string)saved["TEMPLET_HTML"]);
+            string found = admin.Post("/Category/Index", new Dictionary<string, string> { { "__RequestVerificationToken", token }, { "keyword", "爆管" + tag } }, false);
+            Assert.Contains("<td>爆管" + tag + "</td>", found);
+            Assert.DoesNotContain("<td>报修" + tag + "</td>", found);
             Assert.Contains("爆管" + tag, admin.Get("/Category/Index?page=1&pageSize=1000"));
 
             Assert.Equal("删除成功", (string)JObject.Parse(admin.Post("/Category/DeleteForm", new Dictionary<string, string> { { "__RequestVerificationToken", token }, { "keyValue", (string)child["id"] } }))["message"]);

@@ -180,11 +180,13 @@ namespace GaltaTix.DBProvider.SQLServer
             sbSql.Append("SELECT CATEGORY_ID,CATEGORY_NAME,PCATEGORY_ID,IS_OUTSIDE,TEMPLET_HTML,TARGET_URL,ICON_URL,IS_APP_SHOW,IS_WEB_SHOW,API_URL,SORT,IS_DEL");
             sbSql.Append(" FROM OC_SETUP_CATEGORY");
             sbSql.Append(" WHERE IS_DEL=0");
+            if (!keyword.IsEmpty())
+                sbSql.Append(" AND CHARINDEX(@keyword,CATEGORY_NAME)>0");
 
             int records;
             // Paging is ordered by SORT ascending. records gets the total row count, which is
             // needed to build the pager.
-            IEnumerable<CategoryEntity> result = this.GetPagedList<CategoryEntity>(out records, index, size, sbSql.ToString(), "SORT ASC");
+            IEnumerable<CategoryEntity> result = this.GetPagedList<CategoryEntity>(out records, index, size, sbSql.ToString(), "SORT ASC", new { keyword = keyword });
 
             // The pager markup is built from the total count, the page size, the current index and
             // the query string, so its links keep the caller's query.

@@ -138,6 +138,7 @@ namespace GaltaTix.WebMvc.Controllers
         [ValidateAntiForgeryToken]
         [HttpPost]
         [AjaxOnly(false)]
+        [ValidateInput(false)]
         public ActionResult SubmitForm(CategoryEntity entity, string keyValue)
         {
 
