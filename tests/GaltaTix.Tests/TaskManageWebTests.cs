@@ -24,7 +24,7 @@ namespace GaltaTix.Tests
             var apply = new CustomApplyEntity
             {
                 TASK_ID = Guid.NewGuid(), TASK_NO = taskNo ?? applies.GetTaskNo(), CATEGORY_ID = category, PROJECT_NAME = projectName,
-                CLIENT_NAME = "赵六", ADDRESS = "南路3号", SOURCE_ID = "open" + TestDb.Tag(), APPLY_DATE = applyDate ?? DateTime.Now, STATUS_DATE = DateTime.Now, BATCH_ID = batchId,
+                CLIENT_NAME = "赵六", ADDRESS = "东路5号A&B座", SOURCE_ID = "open" + TestDb.Tag(), APPLY_DATE = applyDate ?? DateTime.Now, STATUS_DATE = DateTime.Now, BATCH_ID = batchId,
             };
             Assert.Equal("1", applies.CommitApply(apply).errCode);
             return apply;
@@ -84,7 +84,7 @@ namespace GaltaTix.Tests
             string detail = admin.Get($"/TaskManage/MyPending?taskId={apply.TASK_ID}&categoryId={category}&taskNo={apply.TASK_NO}");
             Assert.Contains("<h1>详情" + tag + "</h1>", detail);
             Assert.Contains("<tr><th>户名</th><td>赵六</td></tr>", detail);
-            Assert.Contains("<tr><th>地址</th><td>南路3号</td></tr>", detail);
+            Assert.Contains("<tr><th>地址</th><td>东路5号A&amp;B座</td></tr>", detail);
             Assert.Contains("身份证" + tag, detail);
             Assert.Contains("/TaskManage/PreviewImg?uploadFile=%2FuploadedFiles%2Ffront.jpg", detail);
             Assert.Contains("/TaskManage/PreviewImg?uploadFile=%2FuploadedFiles%2Fback.jpg", detail);

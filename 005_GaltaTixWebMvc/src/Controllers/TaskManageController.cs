@@ -278,7 +278,7 @@ namespace GaltaTix.WebMvc.Controllers
             if (!string.IsNullOrEmpty(ca.API_URL))
             {
                 string url = string.Format(ca.API_URL);
-                string data = "data=" + Extensions.ToJson(ca);
+                string data = "data=" + HttpUtility.UrlEncode(Extensions.ToJson(ca));
                 string res = OAuthProvider.Instance.Post(url, data);
 
                 MiveNex.Util.WebControl.AjaxResult resM = res.ToObject<AjaxResult>();
