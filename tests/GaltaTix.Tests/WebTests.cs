@@ -114,7 +114,7 @@ namespace GaltaTix.Tests
             Assert.Equal(new[] { "REPORT", "STAFF_CATEGORY", "TASK" }, clerkPrivs);
             Assert.Contains("/Category/Index", adminMenus["menuChildData"].Select(m => (string)m["EXEC_URL"]));
             Assert.Equal(2, (int)clerkMenus["menuChildData"].First(m => (string)m["EXEC_URL"] == "/StaffCategory/Form")["CLASS_LAYER"]);
-            Assert.Empty(clerkMenus["menuParentData"]);
+            Assert.NotNull(clerkMenus["menuParentData"]["1"]);
             Assert.NotNull(adminMenus["menuParentData"]["1"]);
         }
 

@@ -10,7 +10,7 @@ using MiveNex.Util;
 namespace GaltaTix.WebCode
 {
     /// <summary>
-    /// 当前职员与当前页面的权限:职员的权限是本系统(SystemId)菜单中他可用的PRIV_ID,
+    /// 当前职员与当前页面的权限:职员的权限是从顶级菜单(含本系统菜单SystemId本身)起他可用的菜单的PRIV_ID,
     /// 页面的权限是执行地址(EXEC_URL)为当前页面路径(/控制器/动作)的菜单的PRIV_ID
     /// </summary>
     public static class SystemInfo
@@ -28,7 +28,7 @@ namespace GaltaTix.WebCode
                 var list = HttpContext.Current.Items["CurrentUserPrivIdList"] as List<string>;
                 if (list == null)
                 {
-                    var menus = DependencyResolver.Current.GetService<IStaffMenuService>().FindMenuChilds(SystemId, CurrentUserId.ToInt());
+                    var menus = DependencyResolver.Current.GetService<IStaffMenuService>().FindMenuChilds(0, CurrentUserId.ToInt());
                     list = menus.Rows.Cast<DataRow>().Select(r => r["PRIV_ID"].ToString()).ToList();
                     HttpContext.Current.Items["CurrentUserPrivIdList"] = list;
                 }
