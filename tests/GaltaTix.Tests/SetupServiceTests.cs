@@ -33,7 +33,7 @@ namespace GaltaTix.Tests
             service.CopyField(copy.ToString(), category.ToString());
             Assert.Equal(new[] { "CLIENT_NAME", "TEL" }, service.GetPagedList(out pager, "", copy.ToString(), "", "").Select(f => f.FIELD_NAME));
             service.Delete(tel.FORM_FIELD_ID);
-            Assert.Single(service.GetPagedList(out pager, "", category.ToString(), "", ""));
+            Assert.Single(service.GetPagedList(out pager, "", other + "," + category, "", ""));
             Assert.False(service.Exists("TEL", "", category.ToString()));
 
             string options = service.GetFileldOption("TASK_NO");

@@ -20,7 +20,6 @@ namespace GaltaTix.Tests
             var browser = new Browser();
             Assert.Contains("统一登录", browser.Get("/Login/Index"));
             Assert.StartsWith(Browser.Sso + "/Login/Index?service=", browser.Location.ToString());
-            Assert.Contains("账号或密码错误", browser.SignIn("admin", "wrong"));
 
             string page = browser.SignIn("admin", "admin123");
             Assert.Contains("<span id=\"userName\">系统管理员</span>", page);

@@ -92,7 +92,7 @@ namespace GaltaTix.DBProvider.SQLServer
         {
             CategoryEntity result = null;
 
-            // The queries below run through Run and FindList rather than through conn; this using
+            // The queries below run through Q and FindList rather than through conn; this using
             // block only scopes and disposes that connection.
             using (var conn = Connection)
             {

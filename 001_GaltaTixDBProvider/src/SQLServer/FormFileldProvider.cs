@@ -65,10 +65,10 @@ namespace GaltaTix.DBProvider.SQLServer
             }
             if (!parentIds.IsEmpty())
             {
-                sb.AppendFormat(" AND CATEGORY_ID in ({0})", string.Join(",", parentIds.Split(',').Select(id => id.ToInt())));
+                sb.Append(" AND CATEGORY_ID IN @IDS");
             }
             int recordCount;
-            var data = GetPagedList<FormFileldEntity>(out recordCount, index, size, sb.ToString(), "SORT ASC", new { FIELD_TITLE = title, FIELD_NAME = name });
+            var data = GetPagedList<FormFileldEntity>(out recordCount, index, size, sb.ToString(), "SORT ASC", new { FIELD_TITLE = title, FIELD_NAME = name, IDS = (parentIds ?? "").Split(',').Select(id => id.ToInt()).ToArray() });
             pager = PagingHelper.GetPagerHtml(recordCount, size, index, query);
             return data;
         }

@@ -61,10 +61,10 @@ namespace GaltaTix.DBProvider.SQLServer
             }
             if (!parentIds.IsEmpty())
             {
-                sb.AppendFormat(" AND CATEGORY_ID in ({0})", string.Join(",", parentIds.Split(',').Select(id => id.ToInt())));
+                sb.Append(" AND CATEGORY_ID IN @IDS");
             }
             int recordCount;
-            var data = GetPagedList<UploadFileEntity>(out recordCount, index, size, sb.ToString(), "SORT ASC", new { KEYWORD = keyword });
+            var data = GetPagedList<UploadFileEntity>(out recordCount, index, size, sb.ToString(), "SORT ASC", new { KEYWORD = keyword, IDS = (parentIds ?? "").Split(',').Select(id => id.ToInt()).ToArray() });
             pager = PagingHelper.GetPagerHtml(recordCount, size, index, query);
             return data;
         }
