@@ -130,6 +130,10 @@ namespace GaltaTix.Tests
             Assert.Matches("^\\.\\./\\.\\.//uploadedFiles/\\w{32}\\.png$", path);
             string file = Path.Combine(Directory.GetCurrentDirectory().Split(new[] { "/tests/" }, System.StringSplitOptions.None)[0], "005_GaltaTixWebMvc/src/uploadedFiles", Path.GetFileName(path));
             Assert.Equal(new byte[] { 1, 2, 3, 4 }, File.ReadAllBytes(file));
+
+            var page = new MultipartFormDataContent();
+            page.Add(new ByteArrayContent(new byte[] { 1, 2, 3, 4 }), "file", "scan.aspx");
+            Assert.Equal("error|file type is not allowed", new Browser().Post("/App_Ashx/UpFile.ashx", page));
         }
 
         static JToken Node(JArray tree, string text)

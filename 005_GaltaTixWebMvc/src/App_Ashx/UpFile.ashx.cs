@@ -30,6 +30,12 @@ namespace GaltaTix.WebMvc.App_Ashx
                 int dotIndex = fileExtension.LastIndexOf('.');
                 string fileSaveExtension = dotIndex < 0 ? string.Empty : fileExtension.Substring(dotIndex,
                     fileExtension.Length - dotIndex);
+                // Only pictures are kept: a script extension would be run by the site when asked for.
+                if (!new[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp" }.Contains(fileSaveExtension.ToLower()))
+                {
+                    context.Response.Write("error|file type is not allowed");
+                    return;
+                }
 
                 string fileName = Guid.NewGuid().ToString("N") + fileSaveExtension;
                 string fileFullPath = directoryPath + fileName;
