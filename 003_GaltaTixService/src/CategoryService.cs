@@ -6,6 +6,7 @@ using System.Data;
 using System.Text;
 using MiveNex.Cache.Factory;
 using System.Collections;
+using System.Net;
 using MiveNex.Util;
 
 namespace GaltaTix.Service
@@ -18,10 +19,11 @@ namespace GaltaTix.Service
     {
         private ICategoryProvider provider;
         /// <summary>
-        /// FindChilds and GetWeChatIndexData both read and write this same key, so each may find
-        /// the other's value there; GetCache is asked for a different type in each.
+        /// GetWeChatIndexData caches its list under this key; FindChilds caches each parent's table
+        /// under cacheKeyCategoryChilds followed by the parent id.
         /// </summary>
         private string cacheKeyWeChatIndex = "WeChatIndex";
+        private string cacheKeyCategoryChilds = "CategoryChilds";
         private string cacheKeyWeChatBanner = "WeChatBanner";
         public CategoryService(ICategoryProvider _provider)
         {
@@ -82,15 +84,14 @@ namespace GaltaTix.Service
         {
             if (fromCache)
             {
-                // With fromCache set, parentID only shapes the first load; later calls get the
-                // cached table whatever parentID they pass.
-                var dt = CacheFactory.Cache().GetCache<DataTable>(cacheKeyWeChatIndex);
+                // With fromCache set, each parentID's table is cached under its own key.
+                var dt = CacheFactory.Cache().GetCache<DataTable>(cacheKeyCategoryChilds + parentID);
                 if (dt == null)
                 {
                     dt = provider.FindChilds(parentID);
                     // The cache is written without any invalidation here, so category edits
                     // through Insert, Update or Delete do not refresh it.
-                    CacheFactory.Cache().WriteCache(dt, cacheKeyWeChatIndex);
+                    CacheFactory.Cache().WriteCache(dt, cacheKeyCategoryChilds + parentID);
                     return dt;
                 }
                 return dt;
@@ -102,8 +103,6 @@ namespace GaltaTix.Service
         {
             if (fromCache)
             {
-                // Shares the key with FindChilds; if a DataTable was cached there first, this
-                // lookup is for a list type instead.
                 var list = CacheFactory.Cache().GetCache<List<IndexJsEntity>>(cacheKeyWeChatIndex);
                 if (list == null)
                 {
@@ -125,8 +124,8 @@ namespace GaltaTix.Service
             foreach (CategoryEntity entity in list)
             {
                 // Selection compares the id's string form to value, so "" or a non-matching value
-                // leaves nothing selected. Names go into the HTML as they are, with no encoding.
-                sbr.AppendFormat("<option value=\"{0}\" {1}>{2}</option>", entity.CATEGORY_ID, entity.CATEGORY_ID.ToString() == value ? "selected=\"selected\"" : "", entity.CATEGORY_NAME);
+                // leaves nothing selected. Names are HTML-encoded.
+                sbr.AppendFormat("<option value=\"{0}\" {1}>{2}</option>", entity.CATEGORY_ID, entity.CATEGORY_ID.ToString() == value ? "selected=\"selected\"" : "", WebUtility.HtmlEncode(entity.CATEGORY_NAME));
             }
             return sbr.ToString();
 

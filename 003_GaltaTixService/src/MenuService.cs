@@ -44,13 +44,12 @@ namespace GaltaTix.Service
         {
             if (fromCache)
             {
-                // As with parents, the first parentID loaded fills the cache and later calls with
-                // another parentID get that same table.
-                var dt = CacheFactory.Cache().GetCache<DataTable>(cacheKey2);
+                // Each parentID's table is cached under its own key.
+                var dt = CacheFactory.Cache().GetCache<DataTable>(cacheKey2 + parentID);
                 if (dt == null)
                 {
                     dt = provider.FindChilds(parentID);
-                    CacheFactory.Cache().WriteCache(dt, cacheKey2);
+                    CacheFactory.Cache().WriteCache(dt, cacheKey2 + parentID);
                     return dt;
                 }
                 return dt;

@@ -44,13 +44,12 @@ namespace GaltaTix.Service
         {
             if (fromCache)
             {
-                // The cache key ignores parentId, so the first loaded parent's list is returned
-                // for every parentId while cached.
-                var query = CacheFactory.Cache().GetCache<IEnumerable<StaffMenuEntity>>(cacheKey);
+                // Each parentId's list is cached under its own key.
+                var query = CacheFactory.Cache().GetCache<IEnumerable<StaffMenuEntity>>(cacheKey + parentId);
                 if (query == null)
                 {
                     query = provider.FindList(parentId);
-                    CacheFactory.Cache().WriteCache(query, cacheKey);
+                    CacheFactory.Cache().WriteCache(query, cacheKey + parentId);
                     return query;
                 }
                 return query;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Net;
 using GaltaTix.DBProvider.SQLServer;
 using GaltaTix.Entity;
 using GaltaTix.Service;
@@ -80,7 +81,14 @@ namespace GaltaTix.Tests
             Assert.Equal(second, service.GetListByParentId(top, "二" + tag).Single().CATEGORY_ID);
             Assert.Equal(leaf, service.FindList("叶" + tag).Single().CATEGORY_ID);
             Assert.Empty(service.FindList("删" + tag));
-            Assert.Contains($"<option value=\"{leaf}\" selected=\"selected\">叶{tag}</option>", service.GetOption(leaf.ToString()));
+            Assert.Contains($"<option value=\"{leaf}\" selected=\"selected\">{WebUtility.HtmlEncode("叶" + tag)}</option>", service.GetOption(leaf.ToString()));
+            TestDb.NewCategory("A&B" + tag);
+            Assert.Contains($">A&amp;B{tag}</option>", service.GetOption());
+
+            var cached = service.FindChilds(top, true);
+            service.GetWeChatIndexData(true);
+            Assert.Same(cached, service.FindChilds(top, true));
+            Assert.Equal(new[] { leaf }, service.FindChilds(first, true).Rows.Cast<DataRow>().Select(r => (int)r["CATEGORY_ID"]));
         }
 
         [Fact]

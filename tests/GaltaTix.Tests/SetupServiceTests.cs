@@ -145,6 +145,8 @@ namespace GaltaTix.Tests
             Assert.Equal(new[] { 9201, 9202, 9203 }, tree.Rows.Cast<DataRow>().Select(r => (int)r["MENU_ID"]));
             Assert.Equal(new[] { 1, 2, 1 }, tree.Rows.Cast<DataRow>().Select(r => (int)r["CLASS_LAYER"]));
             Assert.Equal("P_FIELD", tree.Rows[1]["PRIV_ID"]);
+            service.FindChilds(9200, true);
+            Assert.Equal(new[] { 9202 }, service.FindChilds(9201, true).Rows.Cast<DataRow>().Select(r => (int)r["MENU_ID"]));
 
             var log = service.FindEntity(9203);
             log.EXEC_URL = "/Log/Index";

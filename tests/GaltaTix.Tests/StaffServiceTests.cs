@@ -69,7 +69,8 @@ namespace GaltaTix.Tests
 
             service.Insert(new StaffMenuEntity { STAFF_ID = staff, PMENU_ID = 9100, MENU_ID = 9101, SORT = 1 });
             Assert.Equal(true, service.FindMenuChilds(9100, staff).Rows[0]["IS_CHECK"]);
-            var mine = service.FindList(9100, staff).Single();
+            var mine = service.FindList(9100, staff, true).Single();
+            Assert.Empty(service.FindList(9101, staff, true));
             Assert.Equal("申请", mine.MENU_NAME);
             service.UpdateSort(mine.STAFF_MENU_ID, 5);
             Assert.Equal(5, service.FindList(9100, staff).Single().SORT);
