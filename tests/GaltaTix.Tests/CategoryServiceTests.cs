@@ -59,6 +59,7 @@ namespace GaltaTix.Tests
             Assert.Equal("<p>说明</p>", saved.HTML_CONTENT);
             Assert.Equal(category.TEMPLET_HTML, saved.TEMPLET_HTML);
             Assert.Equal("过户" + tag, saved.CATEGORY_NAME);
+            Assert.Null(service.GetSetUpCategory(-1, "", ""));
         }
 
         [Fact]
@@ -77,7 +78,7 @@ namespace GaltaTix.Tests
             Assert.Equal(new[] { first, leaf, second }, tree.Rows.Cast<DataRow>().Select(r => (int)r["CATEGORY_ID"]));
             Assert.Equal(new[] { 1, 2, 1 }, tree.Rows.Cast<DataRow>().Select(r => (int)r["CLASS_LAYER"]));
             Assert.Equal(new[] { first, second }, service.FindListByParent(top).Select(c => c.CATEGORY_ID));
-            Assert.Equal(3, service.GetListByParentId(top).Count());
+            Assert.Equal(2, service.GetListByParentId(top).Count());
             Assert.Equal(second, service.GetListByParentId(top, "二" + tag).Single().CATEGORY_ID);
             Assert.Equal(leaf, service.FindList("叶" + tag).Single().CATEGORY_ID);
             Assert.Empty(service.FindList("删" + tag));

@@ -57,6 +57,8 @@ namespace GaltaTix.Tests
             Assert.Empty(service.GetMyApplyList(openId, category));
             Assert.Equal(0, service.GetLookFlagCount(openId));
             Assert.Equal(2, service.FindEntity(apply.TASK_ID).APPLY_STATUS);
+            Assert.Null(service.GetMyApplyEntity(Guid.NewGuid().ToString()));
+            Assert.Null(service.GetMyApplyDetailsEntity(Guid.NewGuid().ToString()));
         }
 
         [Fact]

@@ -102,19 +102,19 @@ namespace GaltaTix.DBProvider.SQLServer
 
                 this.Q(con =>
                     result = con.Query<CategoryEntity>(strSql, new { CATEGORY_ID = categoryId }).FirstOrDefault());
+                // No category has this id: there is nothing to attach the models to.
+                if (result == null)
+                    return result;
 
                 StringBuilder sbSql = new StringBuilder();
                 sbSql.Append("SELECT NOTE_DOC_ID,CATEGORY_ID,NOTE_TITLE,NOTE_HTML,NOTE_URL,SORT,IS_DEL");
                 sbSql.Append(" FROM OC_SETUP_NOTE_DOC");
                 // categoryId is an int, so formatting it into the SQL text keeps the statement to
                 // a number only.
-                sbSql.AppendFormat(" WHERE CATEGORY_ID={0}", categoryId);
+                sbSql.AppendFormat(" WHERE IS_DEL=0 AND CATEGORY_ID={0}", categoryId);
                 sbSql.Append(" ORDER BY SORT");
                 
                 IEnumerable<NoteDocEntity> noteDocs = this.FindList<NoteDocEntity>(sbSql.ToString());
-                // result is null when no category has this id, so this assignment throws in that
-                // case. The note query does not filter on IS_DEL, so deleted notes are returned
-                // too.
                 result.NoteDocList = noteDocs;
 
 
@@ -210,9 +210,7 @@ namespace GaltaTix.DBProvider.SQLServer
             sbSql.Append("SELECT CATEGORY_ID,CATEGORY_NAME,PCATEGORY_ID,IS_OUTSIDE,TEMPLET_HTML,TARGET_URL,ICON_URL,IS_APP_SHOW,IS_WEB_SHOW,API_URL,SORT,IS_DEL");
             // Every row gets a fixed CLASS_LAYER of 2 here, whatever its real depth in the tree.
             sbSql.Append(",2 CLASS_LAYER FROM OC_SETUP_CATEGORY");
-            // This filter does not check IS_DEL, so deleted categories under the parent are
-            // returned as well.
-            sbSql.AppendFormat(" WHERE PCATEGORY_ID={0}", parentId);
+            sbSql.AppendFormat(" WHERE IS_DEL=0 AND PCATEGORY_ID={0}", parentId);
 
             object param = null;
             // With an empty keyword no name filter is added and the query runs with no parameters.

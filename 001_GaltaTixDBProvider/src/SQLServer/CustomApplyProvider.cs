@@ -275,6 +275,8 @@ namespace GaltaTix.DBProvider.SQLServer
                 {
                     return result = dbConn.Query<CustomApplyEntity>(strSql, new { TASK_ID = keyValue.ToGuid() }).FirstOrDefault();
                 });
+                if (result == null)
+                    return result;
                 //获取上传资料
                 var builder = new StringBuilder();
                 // FILE_TAG_NAME comes from the upload-type setup table. It is null when an
@@ -320,6 +322,8 @@ namespace GaltaTix.DBProvider.SQLServer
                 {
                     return result = dbConn.Query<CustomApplyEntity>(strSql, new { TASK_ID = keyValue.ToGuid() }).FirstOrDefault();
                 });
+                if (result == null)
+                    return result;
 
                 //获取上传资料
                 string sql = $@" SELECT B.FILE_NAME,A.UPLOAD_FILE,B.SORT FROM OC_CUSTOM_UPLOAD A LEFT JOIN OC_SETUP_UPLOAD_FILE B ON A.UPLOAD_FILE_ID=B.UPLOAD_FILE_ID WHERE A.TASK_ID='{keyValue.ToGuid()}' ";
@@ -496,8 +500,16 @@ namespace GaltaTix.DBProvider.SQLServer
             {
                 builder.AppendFormat(" AND EXISTS(select 1 FROM V_STAFF_CATEGORY C,S_STAFF D WHERE C.STAFF_ID=D.STAFF_ID AND C.CATEGORY_ID=A.CATEGORY_ID AND C.STAFF_ID={0} AND D.IS_SUPER=0)", staffID);
             }
+            if (!taskNo.IsEmpty())
+            {
+                builder.Append(" AND CHARINDEX(@TASK_NO,A.TASK_NO)>0");
+            }
+            if (!title.IsEmpty())
+            {
+                builder.Append(" AND CHARINDEX(@TITLE,A.PROJECT_NAME)>0");
+            }
             int totalCount;
-            var data = GetPagedList<CustomApplyEntity>(out totalCount, index, size, builder.ToString(), "A.APPLY_DATE DESC");
+            var data = GetPagedList<CustomApplyEntity>(out totalCount, index, size, builder.ToString(), "A.APPLY_DATE DESC", new { TASK_NO = taskNo, TITLE = title });
             pager = PagingHelper.GetPagerHtml(totalCount, size, index, query);
             return data;
         }

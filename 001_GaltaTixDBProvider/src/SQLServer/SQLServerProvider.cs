@@ -232,9 +232,10 @@ namespace GaltaTix.DBProvider.SQLServer
 
         protected virtual IDataReader ExecuteReader(string strSql, params DbParameter[] dbParameter)
         {
-            using (Connection)
+            IDbConnection conn = Connection;
+            try
             {
-                using (IDbCommand cmd = Connection.CreateCommand())
+                using (IDbCommand cmd = conn.CreateCommand())
                 {
                     cmd.CommandType = CommandType.Text;
                     cmd.CommandText = strSql;
@@ -248,6 +249,12 @@ namespace GaltaTix.DBProvider.SQLServer
                     IDataReader idr = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                     return idr;
                 }
+            }
+            catch
+            {
+                // Closing the reader closes the connection; when there is no reader, it is closed here.
+                conn.Dispose();
+                throw;
             }
         }
     }

@@ -89,7 +89,7 @@ namespace GaltaTix.DBProvider.SQLServer
 			var strSql = new StringBuilder();
             strSql.Append(@"INSERT INTO OC_STAFF_CATEGORY(STAFF_CATEGORY_TYPE,STAFF_ID,CATEGORY_ID)
                  VALUES(@STAFF_CATEGORY_TYPE,@STAFF_ID,@CATEGORY_ID)");
-			string[] arrayStaffID = staffs.Split(',').ToArray();
+			string[] arrayStaffID = staffs.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToArray();
 			for (int i = 0; i < arrayStaffID.Length; i++)
 			{
 			    var StaffCategory=new StaffCategoryEntity();
