@@ -148,7 +148,7 @@ namespace GaltaTix.Entity
         /// <summary>
         /// 0.未受理 1.确认受理 2.已结算 -1.取消受理
         /// </summary>
-        public byte APPLY_STATUS { get; set; }
+        public int APPLY_STATUS { get; set; }
 
         /// <summary>
         /// Time of the last APPLY_STATUS change.

@@ -57,6 +57,9 @@ namespace GaltaTix.Tests
             Assert.Empty(service.GetMyApplyList(openId, category));
             Assert.Equal(0, service.GetLookFlagCount(openId));
             Assert.Equal(2, service.FindEntity(apply.TASK_ID).APPLY_STATUS);
+            service.UpdateStatus(apply.TASK_ID, -1);
+            Assert.Equal(-1, service.FindEntity(apply.TASK_ID).APPLY_STATUS);
+
             Assert.Null(service.GetMyApplyEntity(Guid.NewGuid().ToString()));
             Assert.Null(service.GetMyApplyDetailsEntity(Guid.NewGuid().ToString()));
         }
