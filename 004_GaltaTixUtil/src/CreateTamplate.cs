@@ -55,7 +55,7 @@ namespace GaltaTix.Util
                     }
                     else if (field.FIELD_RULE == 2)
                     {
-                        str.AppendFormat("        <input id=\"{0}\" name=\"{1}\" class=\"weui-input\" type=\"text\" placeholder=\"请输入{1}\">", field.FIELD_NAME, field.FIELD_TITLE);
+                        str.AppendFormat("        <input id=\"{0}\" name=\"{0}\" class=\"weui-input\" type=\"text\" placeholder=\"请输入{1}\">", field.FIELD_NAME, field.FIELD_TITLE);
                     }
                     else
                     {
@@ -148,7 +148,8 @@ namespace GaltaTix.Util
                 str.Append("        </div>\r\n");
                 str.Append("    </div>\r\n");
             }
-            str.Append("    <a href=\"javascript:;\" class=\"weui-btn weui-btn_primary\" style=\"display: none;\" onclick=\"SubmitForm()\" id=\"showToast\">提交</a>\r\n");
+            // With notes, the button shows once the notice switch is on; without them there is no switch.
+            str.AppendFormat("    <a href=\"javascript:;\" class=\"weui-btn weui-btn_primary\" style=\"display: {0};\" onclick=\"SubmitForm()\" id=\"showToast\">提交</a>\r\n", data.NoteDocList != null && data.NoteDocList.Any() ? "none" : "block");
             str.Append("    <a href=\"javascript:;\" class=\"weui-btn weui-btn_primary weui-btn_loading\" style=\"display:none;\" id=\"showTJ\"><i class=\"weui-loading\"></i>提交中</a>\r\n");
             str.Append("    @*成功提示*@\r\n");
             str.Append("    <div id=\"toast\" style=\"display: none;\">\r\n");
@@ -396,23 +397,23 @@ namespace GaltaTix.Util
                 if (field.FIELD_RULE == 1)
                 {
                     str.Append("        if ($(\"#"+field.FIELD_NAME+"\").val().length != 11) {\r\n");
-                    str.AppendFormat("            return weui.topTips('{0}');\r\n",field.CHECK_TIP);
+                    str.AppendFormat("            slock = true; return weui.topTips('{0}');\r\n",field.CHECK_TIP);
                     str.Append("        }\r\n");
                 }
                 if (field.HTML_ELEMENT != 1 && field.IS_REQUIRED)
                 {
                     str.Append("        if ($.trim("+field.FIELD_NAME+") ==\"\" ) {\r\n");
-                    str.AppendFormat("            return weui.topTips('{0}');\r\n", field.CHECK_TIP);
+                    str.AppendFormat("            slock = true; return weui.topTips('{0}');\r\n", field.CHECK_TIP);
                     str.Append("        }\r\n");
                 }
             }
-            foreach (UploadFileEntity file in data.UploadFileList)
+            foreach (UploadFileEntity file in data.UploadFileList ?? Enumerable.Empty<UploadFileEntity>())
             {
                 if (file.IS_REQUIRED)
                 {
                     str.Append("        //上传附件验证\r\n");
                     str.Append("        if ($(\"#uploader-UL"+file.UPLOAD_FILE_ID+" ul li\").length < 1) {\r\n");
-                    str.AppendFormat("            return weui.topTips('请上传{0}');\r\n",file.FILE_NAME);
+                    str.AppendFormat("            slock = true; return weui.topTips('请上传{0}');\r\n",file.FILE_NAME);
                     str.Append("        }\r\n");
                 }
             }

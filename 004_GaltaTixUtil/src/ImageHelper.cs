@@ -33,19 +33,21 @@ namespace GaltaTix.Util
                 // The caller gets back the folder and the file name joined with "/".
                 newFilePath = filePath+"/" + newFileName;
                 using (MemoryStream ms = new MemoryStream(arr))
+                using (System.Drawing.Image img = System.Drawing.Image.FromStream(ms, true))
                 {
-                    System.Drawing.Image img = System.Drawing.Image.FromStream(ms, true);
                     var a = img.Width;  //照片宽度
                     var b = img.Height; //照片高度
 
                     //创建长方形图形
-                    System.Drawing.Bitmap m = new System.Drawing.Bitmap(ms);//将Image转换成System.Drawing.Bitmap
-                    System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(m);
-                    // Filling with white before drawing the decoded image makes its transparent
-                    // areas come out white.
-                    g.Clear(System.Drawing.Color.White);//用白色背景来填充背景
-                    g.DrawImage(img, 0, 0);
-                    m.Save(newFilePath, System.Drawing.Imaging.ImageFormat.Png);
+                    using (System.Drawing.Bitmap m = new System.Drawing.Bitmap(ms))//将Image转换成System.Drawing.Bitmap
+                    using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(m))
+                    {
+                        // Filling with white before drawing the decoded image makes its transparent
+                        // areas come out white.
+                        g.Clear(System.Drawing.Color.White);//用白色背景来填充背景
+                        g.DrawImage(img, 0, 0);
+                        m.Save(newFilePath, System.Drawing.Imaging.ImageFormat.Png);
+                    }
                 };
             }
             catch (Exception ex)

@@ -29,15 +29,20 @@ namespace GaltaTix.Tests
             Assert.Contains("ViewBag.Title = \"过户申请\"", html);
             Assert.Contains("<label class=\"weui-label\">手机<font color=\"red\">*</font></label>", html);
             Assert.Contains("<input id=\"MOBILE\" name=\"MOBILE\" class=\"weui-input\" type=\"number\"", html);
-            Assert.Contains("if ($(\"#MOBILE\").val().length != 11) {\r\n            return weui.topTips('请填写11位手机号');", html);
+            Assert.Contains("if ($(\"#MOBILE\").val().length != 11) {\r\n            slock = true; return weui.topTips('请填写11位手机号');", html);
             Assert.Contains("<input id=\"REMARK\" name=\"REMARK\" class=\"weui-input\" type=\"text\" placeholder=\"选填\">", html);
             Assert.Contains("<option value=\"4\">临时身份证</option>", html);
             Assert.Contains("/Dict/GetDictItemJson?keyValue=REPAIR_TYPE", html);
             Assert.Contains("<div id=\"UL7\"></div>", html);
-            Assert.Contains("if ($(\"#uploader-UL7 ul li\").length < 1) {\r\n            return weui.topTips('请上传身份证');", html);
+            Assert.Contains("if ($(\"#uploader-UL7 ul li\").length < 1) {\r\n            slock = true; return weui.topTips('请上传身份证');", html);
             Assert.Contains("onclick=\"NoteDocShow('3');\"> 《办理须知》 </a>", html);
+            Assert.Contains("style=\"display: none;\" onclick=\"SubmitForm()\"", html);
             Assert.Contains("            NEW_ID_CARD_TYPE: NEW_ID_CARD_TYPE,\r\n", html);
             Assert.Contains("window.location.href = \"http://127.0.0.1/bind\";", html);
+
+            category.NoteDocList = null;
+            category.UploadFileList = null;
+            Assert.Contains("style=\"display: block;\" onclick=\"SubmitForm()\"", CreateTamplate.SetContent(category, ""));
         }
     }
 }
